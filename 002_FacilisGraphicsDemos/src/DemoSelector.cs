@@ -1,0 +1,180 @@
+using System;
+using System.Windows.Forms;
+using System.Reflection;
+using System.IO;
+
+namespace Facilis.Graphics.Demos
+{
+    /// <summary>
+    /// Used to display a form allowing the user to select a RenderSystem and a Demo to execute, and starts that demo.
+    /// </summary>
+    public class DemoSelector
+    {
+        /// <summary>
+        /// Starts the specified demo on the specified RenderSystem.
+        /// </summary>
+        /// <param name="renderSystemName">String containing the assembly name of the RenderSystem to use.</param>
+        /// <param name="demoName">String containing name of the demo to load.</param>
+        /// <param name="fullScreen">Boolean flag to start window full-screen or not.</param>
+        /// <returns>Object instance of the demo loaded.</returns>
+        public static DemoBase StartDemo( string renderSystemName, string demoName, bool fullScreen )
+        {
+            // Resolved first because each demo's constructor needs a render system.
+            RenderSystem renderSystem = null;
+
+            switch ( renderSystemName )
+            {
+                case "OpenGL":
+                    {
+                        renderSystem = new Facilis.Graphics.OpenGL.GLRenderSystem();
+                    }
+                    break;
+                case "Direct3D9":
+                    {
+                        Assembly iAssembly;
+                        // Looks for the backend DLL beside the executable first, then falls back
+                        // to the build output folder of the sibling project. Assembly.LoadFile
+                        // needs an absolute path, which is why the current directory is prepended.
+                        if ( File.Exists( Environment.CurrentDirectory + "\\Facilis.Graphics.ManagedDirect3D9.dll" ) )
+                        {
+                            iAssembly = Assembly.LoadFile( Environment.CurrentDirectory + "\\Facilis.Graphics.ManagedDirect3D9.dll" );
+                        }
+                        else
+                        {
+                            iAssembly = Assembly.LoadFile( Environment.CurrentDirectory + "\\..\\..\\..\\Facilis.Graphics.ManagedDirect3D9\\bin\\Debug\\Facilis.Graphics.ManagedDirect3D9.dll" );
+                        }
+                        // The type is found by its full name through reflection, so this project
+                        // needs no compile-time reference to Direct3D 9. Renaming the class breaks
+                        // this: GetType returns null and CreateInstance then throws.
+                        Type iType = iAssembly.GetType( "Facilis.Graphics.ManagedDirect3D9.D3D9RenderSystem" );
+                        renderSystem = (RenderSystem)Activator.CreateInstance( iType );
+                    }
+                    break;
+                case "Xna Framework":
+                    {
+                        Assembly iAssembly;
+                        if ( File.Exists( Environment.CurrentDirectory + "\\Facilis.Graphics.Xna.dll" ) )
+                        {
+                            iAssembly = Assembly.LoadFile( Environment.CurrentDirectory + "\\Facilis.Graphics.Xna.dll" );
+                        }
+                        else
+                        {
+                            // The XNA build output sits under the x86 folder, unlike the Direct3D
+                            // 9 path.
+                            iAssembly = Assembly.LoadFile( Environment.CurrentDirectory + "\\..\\..\\..\\Facilis.Graphics.Xna\\bin\\x86\\Debug\\Facilis.Graphics.Xna.dll" );
+                        }
+                        Type iType = iAssembly.GetType( "Facilis.Graphics.Xna.XnaRenderSystem" );
+                        renderSystem = (RenderSystem)Activator.CreateInstance( iType );
+                    }
+                    break;
+
+                // Unknown names are logged and return null, so the caller must handle a null demo.
+                default:
+                    {
+                        Singleton<Facilis.Logger>.Instance.Write( "Unrecognized RenderSystem selected in demo selection window." );
+                        return null;
+                    }
+            }
+
+            DemoBase demoBase = null;
+
+            // The names must match the strings offered by the selection form exactly, because
+            // matching is case-sensitive.
+            switch ( demoName )
+            {
+                case "Simple Triangle":
+                    {
+                        demoBase = new SimpleTriangle( renderSystem, fullScreen );
+                    }
+                    break;
+
+                case "Lighting and Texturing":
+                    {
+                        demoBase = new LightingTexturing( renderSystem, fullScreen );
+                    }
+                    break;
+
+                case "Fog":
+                    {
+                        demoBase = new Fog( renderSystem, fullScreen );
+                    }
+                    break;
+
+                case "Viewports":
+                    {
+                        demoBase = new Viewports( renderSystem, fullScreen );
+                    }
+                    break;
+
+                case "Bitmap Fonts":
+                    {
+                        demoBase = new BitmapFonts( renderSystem, fullScreen );
+                    }
+                    break;
+
+                case "Multiple Windows":
+                    {
+                        demoBase = new MultipleWindows( renderSystem, fullScreen );
+                    }
+                    break;
+
+                case "Multitexturing":
+                    {
+                        demoBase = new Multitexturing( renderSystem, fullScreen );
+                    }
+                    break;
+
+                case "Skyboxes":
+                    {
+                        demoBase = new Skyboxes( renderSystem, fullScreen );
+                    }
+                    break;
+
+                case "Stenciling":
+                    {
+                        demoBase = new Stenciling( renderSystem, fullScreen );
+                    }
+                    break;
+
+                case "Dynamic Textures":
+                    {
+                        demoBase = new DynamicTextures( renderSystem, fullScreen );
+                    }
+                    break;
+
+                case "Swirl":
+                    {
+                        demoBase = new Swirl( renderSystem, fullScreen );
+                    }
+                    break;
+
+                case "Normal Mapping":
+                    {
+                        demoBase = new NormalMapping( renderSystem, fullScreen );
+                    }
+                    break;
+
+                case "Vertex Shaders":
+                    {
+                        demoBase = new VertexShader( renderSystem, fullScreen );
+                    }
+                    break;
+                case "Sprite Batches":
+                    {
+                        demoBase = new SpriteBatches( renderSystem, fullScreen );
+                    }
+                    break;
+
+                // An unknown demo name also returns null, and the render system already created is
+                // neither disposed nor returned.
+                default:
+                    {
+                        Singleton<Facilis.Logger>.Instance.Write( "Unrecognized demo selected in demo select window." );
+                        return null;
+                    }
+            }
+
+            return demoBase;
+        }
+    }
+}
