@@ -5,7 +5,7 @@ using Facilis.Graphics.Engine.UI;
 namespace Facilis.Graphics.Engine.Demos
 {
 	/// <summary>
-	/// An animated model on a textured floor, with a label meant to show the current animation.
+	/// An animated model on a textured floor, with a label that shows the current animation.
 	/// </summary>
 	public class Actors : DemoBase
 	{
@@ -22,7 +22,7 @@ namespace Facilis.Graphics.Engine.Demos
 			: base( renderSystemAssemblyName )
 		{
 			Window.Text = "Facilis Engine Mesh Demo";
-			_actor = new HardwareInterpolatedVertexActorSubset( "../../../Media/Models/tris.MD2" );
+			_actor = new HardwareInterpolatedVertexActorSubset( "../../../Media/Models/tris.md2" );
 			// The Left key later changes this to "flip".
 			_actor.CurrentAnimation = "stand";
 			_actorNode = Scene.RootSceneNode.AddSceneNode();
@@ -33,6 +33,8 @@ namespace Facilis.Graphics.Engine.Demos
 			fd = new FontDescription();
 			fd.Name = "Times New Roman";
 			fd.Height = 20;
+			_font = new TrueTypeFont( fd );
+			_currentAnimation = new LabelWidget( new Vector2( 0f, 0f ), new Vector2( 1f, 0.1f ), _font );
 			_floorNode = Scene.RootSceneNode.AddSceneNode();
 			// The floor sits 25 units below the model's node and is 100 by 1 by 100.
 			_floorNode.Translation = new Vector3( 0f, -25f, 0f );

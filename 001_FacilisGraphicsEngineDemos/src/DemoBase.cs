@@ -15,7 +15,6 @@ namespace Facilis.Graphics.Engine.Demos
 		private TransformationNode _cameraEyeNode;
 		private TransformationNode _cameraTargetNode;
 		private Scene _scene;
-		private float _deltaTime = 0.0f;
 		private RenderSystem _renderSystem = null;
 		private States _states = null;
 
@@ -53,7 +52,9 @@ namespace Facilis.Graphics.Engine.Demos
 		}
 
 		protected virtual void OnRenderingFrame()
-		{ }
+		{
+			BeginRendering();
+		}
 
 		public virtual void OnKeyDown( Window sender, OnKeyInfo info )
 		{
@@ -95,7 +96,7 @@ namespace Facilis.Graphics.Engine.Demos
 
 		public float DeltaTime
 		{
-			get { return _deltaTime; }
+			get { return (float)Singleton<GraphicsEngine>.Instance.Deltatime; }
 		}
 
 		public RenderSystem RenderSystem

@@ -7,10 +7,15 @@ namespace Facilis.Graphics.Engine.Demos
 	{
 		/// <summary>
 		/// Reads the demo number, then on Windows the rendering backend, and runs the chosen demo
-		/// until its rendering loop returns.
+		/// until its rendering loop returns; with -select the demo selection form asks instead.
 		/// </summary>
 		static void Main( string[] args )
 		{
+			if ( args.Length > 0 && args[0] == "-select" )
+			{
+				new DemoSelector().Start();
+				return;
+			}
 			Console.WriteLine( "0 - Models" );
 			Console.WriteLine( "1 - Actors" );
 			Console.WriteLine( "2 - Particles" );

@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Facilis.Graphics;
+using Keys = Facilis.Graphics.Keys;
+
+// Windows Forms under Mono wants its windows pumped by one test at a time.
+[assembly: Xunit.CollectionBehavior( DisableTestParallelization = true )]
+
+namespace Facilis.Tests
+{
+    /// <summary>
+    /// Drives the demos' windows from inside their loops, as a user would, and reads the log.
+    /// </summary>
+    static class Drive
+    {
+        /// <summary>
+        /// Runs the action every interval from inside whichever loop pumps the events.
+        /// </summary>
+        public static System.Windows.Forms.Timer Every( int milliseconds, Action action )
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = milliseconds };
+            timer.Tick += ( sender, e ) => action();
+            timer.Start();
+            return timer;
+        }
+
+        public static Form[] Forms( Func<string, bool> title )
+        {
+            return Application.OpenForms.Cast<Form>().Where( form => title( form.Text ) ).ToArray();
+        }
+
+        public static void CloseDemoWindows()
+        {
+            foreach ( Form form in Forms( title => title.StartsWith( "Facilis" ) ) ) form.Close();
+        }
+
+        /// <summary>
+        /// Raises the key on the window's form, as a key press does.
+        /// </summary>
+        public static void Press( Window window, Keys key )
+        {
+            Form form = Forms( title => title == window.Text ).Single();
+            typeof( Control ).GetMethod( "OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( form, new object[] { new KeyEventArgs( (System.Windows.Forms.Keys)key ) } );
+        }
+
+        public static void Click( Form form, string button )
+        {
+            form.Controls.OfType<Button>().Single( control => control.Text == button ).PerformClick();
+        }
+
+        /// <summary>
+        /// What the code writes on standard output (the log) while the action runs.
+        /// </summary>
+        public static string Log( Action action )
+        {
+            TextWriter output = Console.Out;
+            StringWriter log = new StringWriter();
+            Console.SetOut( log );
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut( output );
+            }
+            return log.ToString();
+        }
+    }
+}
