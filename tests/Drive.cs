@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using Facilis.Graphics;
 using Keys = Facilis.Graphics.Keys;
 
 // Windows Forms under Mono wants its windows pumped by one test at a time.
@@ -38,12 +37,18 @@ namespace Facilis.Tests
         }
 
         /// <summary>
-        /// Raises the key on the window's form, as a key press does.
+        /// Raises the event on the one open form whose title starts so, as Windows Forms does when
+        /// the user presses a key or a mouse button.
         /// </summary>
-        public static void Press( Window window, Keys key )
+        public static void Raise( string title, string on, EventArgs e )
         {
-            Form form = Forms( title => title == window.Text ).Single();
-            typeof( Control ).GetMethod( "OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( form, new object[] { new KeyEventArgs( (System.Windows.Forms.Keys)key ) } );
+            Form form = Forms( text => text.StartsWith( title ) ).Single();
+            typeof( Control ).GetMethod( on, BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( form, new object[] { e } );
+        }
+
+        public static void Press( string title, Keys key )
+        {
+            Raise( title, "OnKeyDown", new KeyEventArgs( (System.Windows.Forms.Keys)key ) );
         }
 
         public static void Click( Form form, string button )

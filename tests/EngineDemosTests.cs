@@ -71,7 +71,7 @@ namespace Facilis.Tests
                 if ( frame == 2 )
                 {
                     before = label.Text;
-                    Drive.Press( demo.Window, Keys.Left );
+                    Drive.Press( demo.Window.Text, Keys.Left );
                 }
             } );
             Assert.Equal( "Current Animation: stand", before );
@@ -88,7 +88,7 @@ namespace Facilis.Tests
             Assert.All( emitters.Children, child => Assert.True( ( (SpriteParticleEmitter)child ).Enabled ) );
             Run( demo, 6, frame =>
             {
-                if ( frame >= 3 ) Drive.Press( demo.Window, Keys.Left );
+                if ( frame >= 3 ) Drive.Press( demo.Window.Text, Keys.Left );
             } );
             Assert.Matches( @"^Facilis Engine Particles Demo \d+$", demo.Window.Text );
             // Spinning about Z leaves Z alone.
@@ -113,11 +113,11 @@ namespace Facilis.Tests
             Window first = demo.Window, second = null;
             Run( demo, 6, frame =>
             {
-                if ( frame == 2 ) Drive.Press( demo.Window, Keys.Right );
+                if ( frame == 2 ) Drive.Press( demo.Window.Text, Keys.Right );
                 if ( frame == 4 )
                 {
                     second = demo.Window;
-                    Drive.Press( demo.Window, Keys.Right );
+                    Drive.Press( demo.Window.Text, Keys.Right );
                 }
             } );
             Assert.NotSame( first, second );

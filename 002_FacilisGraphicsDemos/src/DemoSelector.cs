@@ -10,6 +10,81 @@ namespace Facilis.Graphics.Demos
     /// </summary>
     public class DemoSelector
     {
+        private Form _form = null;
+        private ListBox _renderSystemList = null;
+        private ListBox _demoList = null;
+        private CheckBox _fullScreenCheckBox = null;
+        private Button _okButton = null;
+        private Button _cancelButton = null;
+
+        /// <summary>
+        /// Builds the form: the RenderSystems, the demos under the names StartDemo matches, a
+        /// full-screen choice, Ok and Cancel.
+        /// </summary>
+        public DemoSelector()
+        {
+            _form = new Form();
+            _form.Text = "Select Demo";
+            _form.ClientSize = new System.Drawing.Size( 260, 340 );
+
+            _renderSystemList = new ListBox();
+            _renderSystemList.Location = new System.Drawing.Point( 10, 250 );
+            _renderSystemList.Size = new System.Drawing.Size( 150, 50 );
+            _renderSystemList.Items.Add( "OpenGL" );
+            if ( Platform.Name == PlatformName.Windows )
+            {
+                _renderSystemList.Items.Add( "Direct3D9" );
+                _renderSystemList.Items.Add( "Xna Framework" );
+            }
+            _renderSystemList.SelectedIndex = 0;
+            _form.Controls.Add( _renderSystemList );
+
+            _demoList = new ListBox();
+            _demoList.Location = new System.Drawing.Point( 10, 10 );
+            _demoList.Size = new System.Drawing.Size( 150, 230 );
+            _demoList.Items.AddRange( new object[] { "Simple Triangle", "Lighting and Texturing", "Fog", "Viewports", "Bitmap Fonts", "Multiple Windows", "Multitexturing", "Skyboxes", "Stenciling", "Dynamic Textures", "Swirl", "Normal Mapping", "Vertex Shaders", "Sprite Batches" } );
+            _demoList.SelectedIndex = 0;
+            _form.Controls.Add( _demoList );
+
+            _fullScreenCheckBox = new CheckBox();
+            _fullScreenCheckBox.Text = "Full screen";
+            _fullScreenCheckBox.Location = new System.Drawing.Point( 10, 305 );
+            _form.Controls.Add( _fullScreenCheckBox );
+
+            _okButton = new Button();
+            _okButton.Text = "Ok";
+            _okButton.Location = new System.Drawing.Point( 170, 10 );
+            _okButton.Click += new EventHandler( OKButton_Click );
+            _form.Controls.Add( _okButton );
+
+            _cancelButton = new Button();
+            _cancelButton.Text = "Cancel";
+            _cancelButton.Location = new System.Drawing.Point( 170, 40 );
+            _cancelButton.Click += new EventHandler( CancelButton_Click );
+            _form.Controls.Add( _cancelButton );
+        }
+
+        private void OKButton_Click( object sender, EventArgs e )
+        {
+            // The demo's constructor runs it until its window closes, then disposes it.
+            StartDemo( (String)_renderSystemList.SelectedItem, (String)_demoList.SelectedItem, _fullScreenCheckBox.Checked );
+        }
+
+        private void CancelButton_Click( object sender, EventArgs e )
+        {
+            Environment.Exit( 0 );
+        }
+
+        /// <summary>
+        /// Shows the form and pumps Windows messages by hand until it is closed.
+        /// </summary>
+        public void Start()
+        {
+            _form.Show();
+            while ( _form.Created )
+                Application.DoEvents();
+        }
+
         /// <summary>
         /// Starts the specified demo on the specified RenderSystem.
         /// </summary>

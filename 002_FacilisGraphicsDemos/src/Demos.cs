@@ -104,11 +104,13 @@ namespace Facilis.Graphics.Demos
                     Dispose();
                     break;
                 case Keys.F2:
-                    // ToggleFullScreen returns a window that replaces the stored one, so the click
-                    // and key handlers are attached to the returned window again and it is shown.
+                    // ToggleFullScreen returns a window that replaces the stored one, so the click,
+                    // key and mouse handlers are attached to the returned window again and it is shown.
                     _window = _renderSystem.ToggleFullScreen(_window);
                     _window.OnClicked += OnClickedHandler;
                     _window.OnKeyDown += OnKeyDownHandler;
+                    _window.OnMouseDown += OnMouseDownHander;
+                    _window.OnMouseUp += OnMouseUpHandler;
                     _window.Show();
                     break;
             }

@@ -155,8 +155,8 @@ namespace Facilis.Graphics.Demos
             VertexElement[] vertexElements =
             {
                 new VertexElement( VertexElementFormat.Float3, VertexElementUsage.Position ),
-                new VertexElement( VertexElementFormat.Float3, VertexElementUsage.TextureCoordinate ),
-                new VertexElement( VertexElementFormat.Float2, VertexElementUsage.Normal )
+                new VertexElement( VertexElementFormat.Float3, VertexElementUsage.Normal ),
+                new VertexElement( VertexElementFormat.Float2, VertexElementUsage.TextureCoordinate )
             };
 
             if ( _vertexDeclaration != null ) _vertexDeclaration.Dispose();
