@@ -166,6 +166,28 @@ namespace Facilis.Tests
         }
 
         [Fact]
+        public void Direct3D9IsLoadedFromBesideTheExeAndRunsADemo()
+        {
+            string log;
+            DemoBase demo = Run( "Direct3D9", "Skyboxes", 200, out log );
+            Assert.Equal( "Facilis.Graphics.ManagedDirect3D9.D3D9RenderSystem", demo.RenderSystem.GetType().FullName );
+            Assert.Matches( @"D3D9RenderSystem: [1-9]\d* frames, [1-9]", log );
+        }
+
+        [Theory]
+        [InlineData( "Simple Triangle" )]
+        [InlineData( "Swirl" )]
+        [InlineData( "Lighting and Texturing" )]
+        public void XnaHasNoFixedFunctionPipelineSoTheDemosDrawThroughTheirShaders( string name )
+        {
+            string log;
+            DemoBase demo = Run( "Xna Framework", name, 200, out log );
+            Assert.Matches( @"XnaRenderSystem: [1-9]\d* frames, [1-9]", log );
+            Assert.NotNull( demo.RenderSystem.VertexShader );
+            Assert.NotNull( demo.RenderSystem.PixelShader );
+        }
+
+        [Fact]
         public void UnknownBackendOrDemoNamesAreLoggedAndGiveNull()
         {
             DemoBase backend = null, demo = null;

@@ -126,6 +126,15 @@ namespace Facilis.Tests
         }
 
         [Fact]
+        public void Direct3D9IsLoadedByItsFileNameAndRunsADemo()
+        {
+            DemoBase demo = DemoSelector.StartDemo( "Direct3D9", "Skeletons" );
+            Assert.Equal( "Facilis.Graphics.ManagedDirect3D9.D3D9RenderSystem", demo.RenderSystem.GetType().FullName );
+            Run( demo, 3 );
+            Assert.Matches( @"^Facilis Engine Skeletons Demo \d+$", demo.Window.Text );
+        }
+
+        [Fact]
         public void SelectShowsTheFormWhoseOkRunsTheChosenDemoAndComesBack()
         {
             int runs = 0;
