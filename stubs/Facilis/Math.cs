@@ -30,7 +30,7 @@ namespace Facilis.Graphics
             Z = z;
         }
 
-        public float Length
+        internal float Length
         {
             get { return (float)Math.Sqrt( Dot( this, this ) ); }
         }
@@ -40,12 +40,12 @@ namespace Facilis.Graphics
             this = this * ( 1.0f / Length );
         }
 
-        public static float Dot( Vector3 a, Vector3 b )
+        internal static float Dot( Vector3 a, Vector3 b )
         {
             return a.X * b.X + a.Y * b.Y + a.Z * b.Z;
         }
 
-        public static Vector3 Cross( Vector3 a, Vector3 b )
+        internal static Vector3 Cross( Vector3 a, Vector3 b )
         {
             return new Vector3( a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X );
         }
@@ -139,7 +139,7 @@ namespace Facilis.Graphics
         public float this[ int index ]
         {
             get { return _m[ index ]; }
-            set { _m[ index ] = value; }
+            internal set { _m[ index ] = value; }
         }
 
         public Vector3 Translation

@@ -13,8 +13,8 @@ namespace Facilis.Graphics
 
     public enum PrimitiveType { TriangleList, TriangleStrip }
     public enum RenderMode { Fill, Wireframe }
-    public enum LightType { Directional, Point }
-    public enum FaceCulling { None, ClockWise, CounterClockWise }
+    public enum LightType { Directional }
+    public enum FaceCulling { None, CounterClockWise }
     public enum BlendingFactor { One, SrcAlpha }
     public enum CompareFunction { Always, Equal }
     public enum StencilOperation { Keep, Replace }
