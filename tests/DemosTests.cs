@@ -135,7 +135,7 @@ namespace Facilis.Tests
             {
                 using ( Drive.Every( 300, () =>
                 {
-                    foreach ( Form window in Drive.Forms( text => text.StartsWith( "Facilis Swirl Demo" ) ) )
+                    foreach ( Form window in Drive.Drawn( "Facilis Swirl Demo" ) )
                     {
                         fullScreen = window.FormBorderStyle == FormBorderStyle.None;
                         window.Close();
@@ -143,6 +143,7 @@ namespace Facilis.Tests
                 } ) )
                 using ( Drive.Every( 100, () =>
                 {
+                    if ( Drive.Forms( text => text.StartsWith( "Facilis" ) ).Any() ) return;
                     Form form = Drive.Forms( text => text == "Select Demo" ).Single();
                     if ( ticks++ > 0 )
                     {

@@ -31,9 +31,21 @@ namespace Facilis.Tests
             return Application.OpenForms.Cast<Form>().Where( form => title( form.Text ) ).ToArray();
         }
 
+        /// <summary>
+        /// The open forms whose title starts so and ends with the frame rate, which the demos
+        /// write there once they have drawn a frame.
+        /// </summary>
+        public static Form[] Drawn( string title )
+        {
+            return Forms( text => text.StartsWith( title ) && char.IsDigit( text[ text.Length - 1 ] ) );
+        }
+
+        /// <summary>
+        /// Closes the demo windows that have drawn, however slowly the machine started them.
+        /// </summary>
         public static void CloseDemoWindows()
         {
-            foreach ( Form form in Forms( title => title.StartsWith( "Facilis" ) ) ) form.Close();
+            foreach ( Form form in Drawn( "Facilis" ) ) form.Close();
         }
 
         /// <summary>

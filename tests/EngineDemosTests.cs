@@ -144,6 +144,7 @@ namespace Facilis.Tests
                 using ( Drive.Every( 300, Drive.CloseDemoWindows ) )
                 using ( Drive.Every( 100, () =>
                 {
+                    if ( Drive.Forms( title => title.StartsWith( "Facilis" ) ).Any() ) return;
                     selector = Drive.Forms( title => title == "Select Demo" ).Single();
                     if ( runs++ < 2 ) Drive.Click( selector, "Ok" );
                     else selector.Close();
