@@ -34,13 +34,15 @@ namespace Facilis.Tests
             demo.Dispose();
         }
 
-        [Fact]
-        public void MenuTextThatIsNotANumberPrintsInvalidDemo()
+        [Theory]
+        [InlineData( "two" )]
+        [InlineData( "7" )]
+        public void MenuAnswerThatIsNoDemoNumberPrintsInvalidDemo( string answer )
         {
             ProcessStartInfo start = new ProcessStartInfo( "mono", "001_FacilisGraphicsEngineDemos.exe" ) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
             using ( Process program = Process.Start( start ) )
             {
-                program.StandardInput.WriteLine( "two" );
+                program.StandardInput.WriteLine( answer );
                 string output = program.StandardOutput.ReadToEnd();
                 program.WaitForExit();
                 Assert.Equal( new[] { "0 - Models", "1 - Actors", "2 - Particles", "Invalid demo" }, output.Split( new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries ) );
@@ -132,6 +134,26 @@ namespace Facilis.Tests
             Assert.Equal( "Facilis.Graphics.ManagedDirect3D9.D3D9RenderSystem", demo.RenderSystem.GetType().FullName );
             Run( demo, 3 );
             Assert.Matches( @"^Facilis Engine Skeletons Demo \d+$", demo.Window.Text );
+        }
+
+        [Theory]
+        [InlineData( "Direct3D9", "Facilis.Graphics.ManagedDirect3D9.D3D9RenderSystem" )]
+        [InlineData( "Xna Framework", "Facilis.Graphics.Xna.XnaRenderSystem" )]
+        public void ABackendNotBesideTheExeIsLoadedFromItsProjectThreeLevelsUp( string backend, string renderSystem )
+        {
+            string directory = Environment.CurrentDirectory;
+            // Three levels below stubs/, where each backend's project builds, and no backend dll.
+            Environment.CurrentDirectory = "../../../stubs/Facilis/bin/Debug";
+            try
+            {
+                DemoBase demo = DemoSelector.StartDemo( backend, "Skeletons" );
+                Assert.Equal( renderSystem, demo.RenderSystem.GetType().FullName );
+                Run( demo, 1 );
+            }
+            finally
+            {
+                Environment.CurrentDirectory = directory;
+            }
         }
 
         [Fact]

@@ -76,13 +76,13 @@ namespace Facilis.Graphics.Engine.Demos
 					if ( File.Exists( Environment.CurrentDirectory + "\\Facilis.Graphics.ManagedDirect3D9.dll" ) )
 						renderSystemAssemblyName = "Facilis.Graphics.ManagedDirect3D9.dll";
 					else
-						renderSystemAssemblyName = "\\..\\..\\..\\Facilis.Graphics.ManagedDirect3D9\\bin\\Debug\\Facilis.Graphics.ManagedDirect3D9.dll";
+						renderSystemAssemblyName = "..\\..\\..\\Facilis.Graphics.ManagedDirect3D9\\bin\\Debug\\Facilis.Graphics.ManagedDirect3D9.dll";
 					break;
 				case "Xna Framework":
 					if ( File.Exists( Environment.CurrentDirectory + "\\Facilis.Graphics.Xna.dll" ) )
 						renderSystemAssemblyName = "Facilis.Graphics.Xna.dll";
 					else
-						renderSystemAssemblyName = "\\..\\..\\..\\Facilis.Graphics.Xna\\bin\\Debug\\Facilis.Graphics.Xna.dll";
+						renderSystemAssemblyName = "..\\..\\..\\Facilis.Graphics.Xna\\bin\\Debug\\Facilis.Graphics.Xna.dll";
 					break;
 				default:
 					Singleton<Logger>.Instance.Write( "Unrecognized RenderSystem selected in the demo selection window." );

@@ -81,6 +81,10 @@ namespace Facilis.Graphics.Engine.Demos
 			case 2:
 				demo = DemoSelector.StartDemo( renderSystemName, "Particles" );
 				break;
+			default:
+				Console.WriteLine( "Invalid demo" );
+				Environment.Exit( 0 );
+				break;
 			}
 			// Start blocks in the rendering loop; Dispose shuts the engine down only after the
 			// loop ends.
