@@ -160,8 +160,8 @@ namespace Facilis.Graphics.Demos
                 // the second is dropped.
                 _fpsTime = 0f;
 
-                //update FPS
-                _framesPerSecond = _currentFrames;
+                //update FPS, counting this frame too
+                _framesPerSecond = _currentFrames + 1;
                 _currentFrames = 0;
             }
             else //each tick 
@@ -347,6 +347,7 @@ namespace Facilis.Graphics.Demos
 
                 _vertexShader = RenderSystem.CreateShaderFromString(_vertexShaderString, "Transform", ShaderType.Vertex);
 
+                if (_pixelShader != null) _pixelShader.Dispose();
                 _pixelShader = RenderSystem.CreateShaderFromString(_pixelShaderString, "ApplyTexture", ShaderType.Pixel);
             }
         }
@@ -474,6 +475,7 @@ namespace Facilis.Graphics.Demos
             base.OnRenderSystemReset(renderSystem);
             Window.Text = "Facilis Sprite Batch Demo";
 
+            if (_spriteBatch != null) _spriteBatch.Dispose();
             _spriteBatch = RenderSystem.CreateSpriteBatch();
 
             if (_texture != null) _texture.Dispose();
@@ -481,6 +483,14 @@ namespace Facilis.Graphics.Demos
             // The texture path is relative to the working directory, three levels above the Media
             // folder.
             _texture = RenderSystem.CreateTexture("../../../Media/Textures/Glass.tga");
+        }
+
+        public override void Dispose()
+        {
+            _spriteBatch.Dispose();
+            _texture.Dispose();
+
+            base.Dispose();
         }
 
         /// <summary>
@@ -689,6 +699,22 @@ namespace Facilis.Graphics.Demos
             : base(renderSystem, true, fullScreen)
         {
 
+        }
+
+        public override void Dispose()
+        {
+            _positionStream.Dispose();
+            _texCoordStream.Dispose();
+            _vertexDeclaration.Dispose();
+
+            _topTexture.Dispose();
+            _bottomTexture.Dispose();
+            _leftTexture.Dispose();
+            _rightTexture.Dispose();
+            _frontTexture.Dispose();
+            _backTexture.Dispose();
+
+            base.Dispose();
         }
 
         /// <summary>

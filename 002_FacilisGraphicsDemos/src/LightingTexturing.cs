@@ -250,9 +250,10 @@ namespace Facilis.Graphics.Demos
             if ( !RenderSystem.Capabilities.FixedFunctionPipeline )
             {
                 _vertexShader.SetConstant( "worldViewProj", MatrixCombo.WorldViewProjection );
-                // This passes the world-view matrix itself, which the shader uses to transform the
-                // normals.
-                _vertexShader.SetConstant( "worldViewInverse", MatrixCombo.WorldView );
+                // The shader transforms the normals with the inverse world-view matrix.
+                _vertexShader.SetConstant( "worldViewInverse", MatrixCombo.WorldViewInverse );
+                // The same light as the fixed-function one, so the diffuse term has a direction.
+                _vertexShader.SetConstant( "lightVector", new Vector4( 4.0f, 0.0f, 0.0f, 0.0f ) );
 
                 RenderSystem.VertexShader = _vertexShader;
                 RenderSystem.PixelShader = _pixelShader;

@@ -19,7 +19,7 @@ namespace Facilis.Graphics
     public enum CompareFunction { Always, Equal }
     public enum StencilOperation { Keep, Replace }
     public enum ShaderType { Vertex, Pixel, VertexShader = Vertex, PixelShader = Pixel }
-    public enum MatrixCombo { WorldViewProjection, WorldView, Combo_WorldViewProjection = WorldViewProjection }
+    public enum MatrixCombo { WorldViewProjection, WorldViewInverse, Combo_WorldViewProjection = WorldViewProjection }
 
     [Flags]
     public enum Buffer { Color = 1, Depth = 2, Stencil = 4 }

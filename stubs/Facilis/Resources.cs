@@ -175,5 +175,9 @@ namespace Facilis.Graphics
         public void End()
         {
         }
+
+        public void Dispose()
+        {
+        }
     }
 }
