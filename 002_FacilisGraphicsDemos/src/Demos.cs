@@ -41,13 +41,13 @@ namespace Facilis.Graphics.Demos
             // These handlers are subscribed before the window is created, so a reset raised from
             // then on reaches the derived class's override.
             _renderSystem.OnRenderSystemReset += OnRenderSystemReset;
-            _renderSystem.OnRenderingFrame += Start;
+            _renderSystem.OnRenderingFrame += OnRenderingFrame;
             // The window is 800x600 at 32 bits. It opens full screen only when the demo allows it
             // and the caller asked for it.
             _window = _renderSystem.CreateWindow(800, 600, 32, (AllowFullScreen && _fullScreen));
             _window.OnClicked += OnClickedHandler;
             _window.OnKeyDown += OnKeyDownHandler;
-            _window.OnMouseDown += OnMouseDownHander;
+            _window.OnMouseDown += OnMouseDownHandler;
             _window.OnMouseUp += OnMouseUpHandler;
             _window.Show();
             _window.MouseCursorVisible = false;
@@ -62,7 +62,7 @@ namespace Facilis.Graphics.Demos
             _leftButtonDown = false;
         }
 
-        void OnMouseDownHander(Window sender, OnMouseButtonInfo info)
+        void OnMouseDownHandler(Window sender, OnMouseButtonInfo info)
         {
             _leftButtonDown = true;
         }
@@ -109,7 +109,7 @@ namespace Facilis.Graphics.Demos
                     _window = _renderSystem.ToggleFullScreen(_window);
                     _window.OnClicked += OnClickedHandler;
                     _window.OnKeyDown += OnKeyDownHandler;
-                    _window.OnMouseDown += OnMouseDownHander;
+                    _window.OnMouseDown += OnMouseDownHandler;
                     _window.OnMouseUp += OnMouseUpHandler;
                     _window.Show();
                     break;
@@ -144,7 +144,7 @@ namespace Facilis.Graphics.Demos
         /// <summary>
         /// Renders a frame
         /// </summary>
-        public void Start()
+        public void OnRenderingFrame()
         {
             // Tick gives the time since the previous frame. Here it is treated as seconds, because
             // one second is the threshold for the frame count below.
