@@ -218,8 +218,7 @@ namespace Facilis.Graphics.Demos
         private Shader _vertexShader = null;
         private Shader _pixelShader = null;
         /// <summary>
-        /// The drawing loop in BeginRendering iterates exactly 50 times, so this length must stay
-        /// at 50 or the loop must follow it.
+        /// The drawing loop in BeginRendering runs over every star in this array.
         /// </summary>
         private Star[] _stars = new Star[50];
         private float _spin = 0f;
@@ -373,10 +372,10 @@ namespace Facilis.Graphics.Demos
 
             // In the transposed view matrix, elements 0, 4, 8 hold the camera's right axis and 1,
             // 5, 9 hold its up axis. These axes keep the quad facing the camera.
-            Matrix4 ip = RenderSystem.ViewMatrix.Transposed;
-            Vector3 billboardUp = new Vector3(ip[1], ip[5], ip[9]);
+            Matrix4 transposedView = RenderSystem.ViewMatrix.Transposed;
+            Vector3 billboardUp = new Vector3(transposedView[1], transposedView[5], transposedView[9]);
             billboardUp.Normalise();
-            Vector3 billboardRight = new Vector3(ip[0], ip[4], ip[8]);
+            Vector3 billboardRight = new Vector3(transposedView[0], transposedView[4], transposedView[8]);
             billboardRight.Normalise();
             // The multiplier of 1 makes each quad two units wide and two units high, centred on
             // the origin.
@@ -387,10 +386,10 @@ namespace Facilis.Graphics.Demos
             // The four corners are rewritten every frame in the same order as the texture
             // coordinates, so the strip stays textured correctly.
             _positionStream.Lock();
-            _positionStream += new Vector3(0, 0, 0) + horizontalVector + verticalVector;
-            _positionStream += new Vector3(0, 0, 0) - horizontalVector + verticalVector;
-            _positionStream += new Vector3(0, 0, 0) + horizontalVector - verticalVector;
-            _positionStream += new Vector3(0, 0, 0) - horizontalVector - verticalVector;
+            _positionStream += Vector3.ZeroLength + horizontalVector + verticalVector;
+            _positionStream += Vector3.ZeroLength - horizontalVector + verticalVector;
+            _positionStream += Vector3.ZeroLength + horizontalVector - verticalVector;
+            _positionStream += Vector3.ZeroLength - horizontalVector - verticalVector;
             _positionStream.Unlock();
 
             Window.BeginRendering(new Viewport(0, 1, 0, 1));
@@ -405,18 +404,17 @@ namespace Facilis.Graphics.Demos
 
             // The rotation axis is the normalised viewing direction, (0, 0, -1), so stars spin in
             // the screen plane.
-            Vector3 up = new Vector3(0, 0, -10);
-            up.Normalise();
+            Vector3 rotationAxis = new Vector3(0, 0, -10);
+            rotationAxis.Normalise();
 
-            // This loop assumes the array holds 50 stars.
-            for (int i = 0; i < 50; i++)
+            for (int i = 0; i < _stars.Length; i++)
             {
                 Star star = _stars[i];
 
                 // The world matrix is reset for each star so that the previous star's rotation and
                 // offset do not build up.
                 RenderSystem.WorldMatrix = Matrix4.Identity;
-                RenderSystem.WorldMatrix *= Matrix3.FromAngleAxis(star.Angle, up);
+                RenderSystem.WorldMatrix *= Matrix3.FromAngleAxis(star.Angle, rotationAxis);
 
                 Matrix4 offset = Matrix4.Identity;
                 offset.Translation = new Vector3(star.Distance, 0, 0);
@@ -440,7 +438,7 @@ namespace Facilis.Graphics.Demos
                 _spin += ((float)Deltatime) * 2.0f;
                 // Angular speed grows with the index: 2 * i / 50 radians per second. Star 25 turns
                 // at 1 radian per second, and star 0 does not turn.
-                star.Angle += ((float)(i / 50.0f) * (float)Deltatime) * 2.0f;
+                star.Angle += ((i / 50.0f) * (float)Deltatime) * 2.0f;
                 // Every star moves inward at 2 units per second, so a star starting at 4.9 reaches
                 // the centre in about 2.45 seconds.
                 star.Distance -= ((float)Deltatime) * 2.0f;
