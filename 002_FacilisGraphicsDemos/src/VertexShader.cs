@@ -10,15 +10,13 @@ namespace Facilis.Graphics.Demos
     {
         private const int _verticesPerEdge = 64;
         /// <summary>
-        /// Must equal _verticesPerEdge squared (64 * 64 = 4096), since the position stream is
-        /// filled one vertex per grid point.
+        /// One vertex per grid point (64 * 64 = 4096).
         /// </summary>
-        private const int _numberVertices = 4096; //_verticesPerEdge * _verticesPerEdge
+        private const int _numberVertices = _verticesPerEdge * _verticesPerEdge;
         /// <summary>
-        /// Must equal (_verticesPerEdge - 1) squared times 6 (63 * 63 * 6 = 23814): two triangles
-        /// per grid cell. Changing the edge count means updating both constants by hand.
+        /// Two triangles per grid cell (63 * 63 * 6 = 23814).
         /// </summary>
-        private const int _numberIndices = 23814; //(_verticesPerEdge - 1) * (_verticesPerEdge - 1) * 6
+        private const int _numberIndices = ( _verticesPerEdge - 1 ) * ( _verticesPerEdge - 1 ) * 6;
 
         private Shader _vertexShader = null;
 
