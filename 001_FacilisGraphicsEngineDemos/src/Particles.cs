@@ -9,7 +9,7 @@ namespace Facilis.Graphics.Engine.Demos
 	/// </summary>
 	public class Particles : DemoBase
 	{
-		private SceneNode _emitterNode1 = null;
+		private SceneNode _emitterNode = null;
 		private SpriteParticleEmitter _emitterBlue = null;
 		private SpriteParticleEmitter _emitterRed = null;
 		private SpriteParticleEmitter _emitterGreen = null;
@@ -22,7 +22,7 @@ namespace Facilis.Graphics.Engine.Demos
 			: base( renderSystemAssemblyName )
 		{
 			Window.Text = "Facilis Engine Particles Demo";
-			_emitterNode1 = Scene.RootSceneNode.AddSceneNode();
+			_emitterNode = Scene.RootSceneNode.AddSceneNode();
 			
 			// Each emitter fires along one axis at speed 50 and fades from its start colour to
 			// fully transparent black.
@@ -36,7 +36,7 @@ namespace Facilis.Graphics.Engine.Demos
 			// Red alone leaves TransformLocal false, so its particles do not follow the rotation
 			// of the shared node the way the other three do.
 			_emitterBlue.TransformLocal = true;
-			_emitterNode1.Children.Add( (ITransformable)_emitterBlue );
+			_emitterNode.Children.Add( _emitterBlue );
 
 			_emitterRed = new SpriteParticleEmitter( false );
 			_emitterRed.Enabled = true;
@@ -46,7 +46,7 @@ namespace Facilis.Graphics.Engine.Demos
 			_emitterRed.StartColorValue = new Color( 1.0f, 0.5f, 0.5f, 1.0f );
 			_emitterRed.EndColorValue = new Color( 0.0f, 0.0f, 0.0f, 0.0f );
 			_emitterRed.TransformLocal = false;
-			_emitterNode1.Children.Add( (ITransformable)_emitterRed );
+			_emitterNode.Children.Add( _emitterRed );
 
 			_emitterGreen = new SpriteParticleEmitter( false );
 			_emitterGreen.Enabled = true;
@@ -56,7 +56,7 @@ namespace Facilis.Graphics.Engine.Demos
 			_emitterGreen.StartColorValue = new Color( 0.5f, 1.0f, 0.5f, 1.0f );
 			_emitterGreen.EndColorValue = new Color( 0.0f, 0.0f, 0.0f, 0.0f );
 			_emitterGreen.TransformLocal = true;
-			_emitterNode1.Children.Add( (ITransformable)_emitterGreen );
+			_emitterNode.Children.Add( _emitterGreen );
 
 			_emitterYellow = new SpriteParticleEmitter( false );
 			_emitterYellow.Enabled = true;
@@ -66,7 +66,7 @@ namespace Facilis.Graphics.Engine.Demos
 			_emitterYellow.StartColorValue = Color.Yellow;
 			_emitterYellow.EndColorValue = new Color( 0.0f, 0.0f, 0.0f, 0.0f );
 			_emitterYellow.TransformLocal = true;
-			_emitterNode1.Children.Add( (ITransformable)_emitterYellow );
+			_emitterNode.Children.Add( _emitterYellow );
 
 			// The plane node is never added to the scene; the plane emitter is instead added
 			// straight to the root node when Left is pressed.
@@ -84,7 +84,7 @@ namespace Facilis.Graphics.Engine.Demos
 		{
 			Window.Text = "Facilis Engine Particles Demo " + Singleton<GraphicsEngine>.Instance.FramesPerSecond;
 			// Spins the four-emitter node about Z at 3 per unit of Deltatime.
-			_emitterNode1.Rotate( 3f * (float)Singleton<GraphicsEngine>.Instance.Deltatime, Vector3.UnitZ );
+			_emitterNode.Rotate( 3f * (float)Singleton<GraphicsEngine>.Instance.Deltatime, Vector3.UnitZ );
 			base.BeginRendering();
 		}
 
@@ -100,7 +100,7 @@ namespace Facilis.Graphics.Engine.Demos
 					{
 						// Removing the shared node takes all four coloured emitters out of the
 						// scene together.
-						Scene.RootSceneNode.Children.Remove( _emitterNode1 );
+						Scene.RootSceneNode.Children.Remove( _emitterNode );
 						_emitterBlue.Enabled = false;
 						Scene.RootSceneNode.Children.Add( _planeEmitter );
 						_planeEmitter.Enabled = true;
