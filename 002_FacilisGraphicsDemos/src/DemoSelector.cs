@@ -106,40 +106,40 @@ namespace Facilis.Graphics.Demos
                     break;
                 case "Direct3D9":
                     {
-                        Assembly iAssembly;
+                        Assembly assembly;
                         // Looks for the backend DLL beside the executable first, then falls back
                         // to the build output folder of the sibling project. Assembly.LoadFile
                         // needs an absolute path, which is why the current directory is prepended.
                         if ( File.Exists( Environment.CurrentDirectory + "\\Facilis.Graphics.ManagedDirect3D9.dll" ) )
                         {
-                            iAssembly = Assembly.LoadFile( Environment.CurrentDirectory + "\\Facilis.Graphics.ManagedDirect3D9.dll" );
+                            assembly = Assembly.LoadFile( Environment.CurrentDirectory + "\\Facilis.Graphics.ManagedDirect3D9.dll" );
                         }
                         else
                         {
-                            iAssembly = Assembly.LoadFile( Environment.CurrentDirectory + "\\..\\..\\..\\Facilis.Graphics.ManagedDirect3D9\\bin\\Debug\\Facilis.Graphics.ManagedDirect3D9.dll" );
+                            assembly = Assembly.LoadFile( Environment.CurrentDirectory + "\\..\\..\\..\\Facilis.Graphics.ManagedDirect3D9\\bin\\Debug\\Facilis.Graphics.ManagedDirect3D9.dll" );
                         }
                         // The type is found by its full name through reflection, so this project
                         // needs no compile-time reference to Direct3D 9. Renaming the class breaks
                         // this: GetType returns null and CreateInstance then throws.
-                        Type iType = iAssembly.GetType( "Facilis.Graphics.ManagedDirect3D9.D3D9RenderSystem" );
-                        renderSystem = (RenderSystem)Activator.CreateInstance( iType );
+                        Type type = assembly.GetType( "Facilis.Graphics.ManagedDirect3D9.D3D9RenderSystem" );
+                        renderSystem = (RenderSystem)Activator.CreateInstance( type );
                     }
                     break;
                 case "Xna Framework":
                     {
-                        Assembly iAssembly;
+                        Assembly assembly;
                         if ( File.Exists( Environment.CurrentDirectory + "\\Facilis.Graphics.Xna.dll" ) )
                         {
-                            iAssembly = Assembly.LoadFile( Environment.CurrentDirectory + "\\Facilis.Graphics.Xna.dll" );
+                            assembly = Assembly.LoadFile( Environment.CurrentDirectory + "\\Facilis.Graphics.Xna.dll" );
                         }
                         else
                         {
                             // The XNA build output sits under the x86 folder, unlike the Direct3D
                             // 9 path.
-                            iAssembly = Assembly.LoadFile( Environment.CurrentDirectory + "\\..\\..\\..\\Facilis.Graphics.Xna\\bin\\x86\\Debug\\Facilis.Graphics.Xna.dll" );
+                            assembly = Assembly.LoadFile( Environment.CurrentDirectory + "\\..\\..\\..\\Facilis.Graphics.Xna\\bin\\x86\\Debug\\Facilis.Graphics.Xna.dll" );
                         }
-                        Type iType = iAssembly.GetType( "Facilis.Graphics.Xna.XnaRenderSystem" );
-                        renderSystem = (RenderSystem)Activator.CreateInstance( iType );
+                        Type type = assembly.GetType( "Facilis.Graphics.Xna.XnaRenderSystem" );
+                        renderSystem = (RenderSystem)Activator.CreateInstance( type );
                     }
                     break;
 
