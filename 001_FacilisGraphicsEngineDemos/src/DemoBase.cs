@@ -1,3 +1,4 @@
+using System;
 using Facilis;
 using Facilis.Graphics;
 
@@ -32,7 +33,7 @@ namespace Facilis.Graphics.Engine.Demos
 			_camera = new Camera( this.RenderSystem );
 			// Field of view is pi/4 radians (45 degrees); an 800x600 client area gives an aspect
 			// ratio of about 1.33, with near and far planes at 1 and 1000.
-			_camera.ProjectionMatrix = _renderSystem.CreatePerspectiveMatrix( 0.7853982f, ( (float)_window.ClientWidth ) / ( (float)_window.ClientHeight ), 1.0f, 1000.0f );
+			_camera.ProjectionMatrix = _renderSystem.CreatePerspectiveMatrix( (float)Math.PI / 4, ( (float)_window.ClientWidth ) / ( (float)_window.ClientHeight ), 1.0f, 1000.0f );
 
 			// The camera's target and eye hang under their own scene nodes, so moving either node
 			// moves that point of the camera.
